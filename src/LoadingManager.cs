@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class LoadingManager : MonoBehaviour
+{
+    private void Awake()
+    {
+        // Opens the match scene once the ad loader reports loaded.
+        AdsLoader.AddOnLoadListener(OnAdsLoaded);
+    }
+
+    private void OnAdsLoaded(bool check)
+    {
+        // Prefs are written to file before the scene changes.
+        PrefsStorage.WriteAllToFile();
+        SceneManager.LoadScene(1);
+    }
+
+    private void OnDestroy()
+    {
+        // Unsubscribes so the static loader cannot call back into this destroyed component.
+        AdsLoader.RemoveOnLoadListener(OnAdsLoaded);
+    }
+}

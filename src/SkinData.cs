@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Serializable so Unity can save these fields and show them in the Inspector.
+/// </summary>
+[Serializable]
+public class SkinData {
+	public string name;
+
+	public int price;
+	public int gender;
+	public int state;
+}
