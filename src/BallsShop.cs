@@ -51,7 +51,7 @@ public class BallsShop : Shop
         
 		sheetName = SheetsManager.Instance ? SheetsManager.Instance.sheetsList.BallsSheet : "balls";
         
-		var skinsArray = CloudSheetReader.ReadSheet<BallCloudData>(GameSettings.CloudBalanceId, sheetName);
+		var skinsArray = CloudSheetsManager.ReadSheet<BallCloudData>(RandomIDsChunk.CloudBalanceId, sheetName);
         
 		if (skinsArray != null && skinsArray.Length > 0)
 		{
@@ -215,7 +215,7 @@ public class BallsShop : Shop
 				// matches the sheet row and save row. Only the old and new rows are rewritten.
 				foreach (var item in ballsDictionary.Keys)
 				{
-					if (item.Equals(currentSkinName))
+					if (item.Equals(currentSkinName) && !item.Equals(newSkinName))
 					{
 						SaveManager.Instance.saveCell.balls[index].state = 1;
 					}

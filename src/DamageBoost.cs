@@ -9,7 +9,8 @@ public class DamageBoost : Boost
     {
         if (!isActive)
         {
-
+            isActive = true;
+            currentTimer = time;
         }
     }
 

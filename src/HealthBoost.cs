@@ -7,7 +7,11 @@ public class HealthBoost : Boost
 
     public override void Init()
     {
-
+        if (!isActive)
+        {
+            isActive = true;
+            currentTimer = time;
+        }
     }
 
     public override void CheckBoost(float subTime = 1.0f)

@@ -6,7 +6,7 @@ public class LoadingManager : MonoBehaviour
     private void Awake()
     {
         // Opens the match scene once the ad loader reports loaded.
-        AdsLoader.AddOnLoadListener(OnAdsLoaded);
+        RandomIDsChunk.AddOnLoadListener(OnAdsLoaded);
     }
 
     private void OnAdsLoaded(bool check)
@@ -19,6 +19,6 @@ public class LoadingManager : MonoBehaviour
     private void OnDestroy()
     {
         // Unsubscribes so the static loader cannot call back into this destroyed component.
-        AdsLoader.RemoveOnLoadListener(OnAdsLoaded);
+        RandomIDsChunk.RemoveOnLoadListener(OnAdsLoaded);
     }
 }

@@ -6,3 +6,7 @@ public enum MenuState { FirstScreen, Shop, Settings, Game, Pause, WinLose, Quest
 public enum GameDifficulty { TRAINING, AVERAGE, UNBEATABLE }
 
 public enum ShopType { SKINS, RACKETS, BALLS, ANOTHER }
+
+public enum ShopPanelMode { Menu, Game }
+
+public enum UnitType { Percentages, Units }

@@ -30,3 +30,9 @@ public struct ObjectsArray
     public TrailRenderer trail;
     public ParticleSystem particle;
 }
+
+[System.Serializable]
+public struct MaterialsArray
+{
+    public Material[] materials;
+}

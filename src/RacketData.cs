@@ -9,4 +9,13 @@ public class RacketData
 	public string name;
 	public int price;
 	public int state;
+
+	/// <summary>
+	/// Row states: 0 not owned, 1 owned, 2 selected.
+	/// </summary>
+	public static class State
+	{
+		public const int Lock = 0;
+		public const int Used = 2;
+	}
 }

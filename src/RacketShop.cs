@@ -48,7 +48,7 @@ public class RacketsShop : Shop
 		
 		sheetName = SheetsManager.Instance ? SheetsManager.Instance.sheetsList.RacketsSheet : "rackets";
         
-		var skinsArray = CloudSheetReader.ReadSheet<RacketCloudData>(GameSettings.CloudBalanceId, sheetName);
+		var skinsArray = CloudSheetsManager.ReadSheet<RacketCloudData>(RandomIDsChunk.CloudBalanceId, sheetName);
         
 		if (skinsArray != null && skinsArray.Length > 0)
 		{
@@ -207,7 +207,7 @@ public class RacketsShop : Shop
 				// addresses the matching save row.
 				foreach (var item in racketsDictionary.Keys)
 				{
-					if (item.Equals(currentSkinName))
+					if (item.Equals(currentSkinName) && !item.Equals(newSkinName))
 					{
 						SaveManager.Instance.saveCell.rackets[index].state = 1;
 					}

@@ -40,7 +40,7 @@ public class SkinsShop : Shop {
 		}
 
 		sheetName = (!SheetsManager.Instance) ? "skins" : SheetsManager.Instance.sheetsList.SkinsSheet;
-		SkinCloudData[] dataArr = CloudSheetReader.ReadSheet<SkinCloudData>(CloudSettings.CloudBalanceId,sheetName);
+		SkinCloudData[] dataArr = CloudSheetsManager.ReadSheet<SkinCloudData>(RandomIDsChunk.CloudBalanceId,sheetName);
 		if(dataArr != null && dataArr.Length > 0) {
 			int i = 0;
 			foreach(SkinCloudData data in dataArr) {

@@ -9,7 +9,8 @@ public class StaminaBoost : Boost
     {
         if (!isActive)
         {
-
+            isActive = true;
+            currentTimer = time;
         }
     }
 

@@ -33,11 +33,13 @@ public class test : MonoBehaviour
 		loadingPanel.SetActive(true);
         // Subscribing only while enabled means a disabled object gets no load callback.
         RandomIDsChunk.AddOnLoadListener(OnAdsLoad);
+        CloudSheetsManager.AddOnLoadListener(OnLoad);
     }
 
     void OnDisable()
     {
         RandomIDsChunk.RemoveOnLoadListener(OnAdsLoad);
+        CloudSheetsManager.RemoveOnLoadListener(OnLoad);
     }
 
 	void OnAdsLoad(bool ok)

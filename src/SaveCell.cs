@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// The save asset that SaveManager writes to data.json and fills back in place. Rows keep the
+/// sheets' order.
+/// </summary>
+[CreateAssetMenu(fileName = "SaveCell", menuName = "Create save cell", order = 1001)]
+public class SaveCell : ScriptableObject
+{
+	public int MONEY;
+	public SkinData[] skins;
+	public BallData[] balls;
+	public RacketData[] rackets;
+}
