@@ -69,6 +69,7 @@ public class MatchTests : World
 		Run("wait 2.4");
 		Assert.Equal(RoundState.GAME_PLAYER, main.playState);
 		Assert.True(main.lastRacketPlayer.CompareTag("Enemy"));
+		Assert.True(main.botController.botTransform.position.z > main.idlePoints[0].position.z);
 		Run("wait 1", "click Down Punch", "wait 0.6");
 		Assert.Equal(RoundState.GAME_BOT, main.playState);
 	}
@@ -117,6 +118,14 @@ public class MatchTests : World
 		Assert.False(Visible("Watch Ad"));
 		Assert.Contains("Ads: show win", Log);
 		Assert.Equal(150, SavedFile().MONEY);
+
+		Run("click Continue");
+		Assert.Equal(MenuState.Game, State);
+		Assert.Contains("Analytics: Reward RESSURRECTION Earned", Log);
+		Assert.False(Camera.main.GetComponent<AudioListener>().enabled);
+		Run("wait 5");
+		Assert.True(Camera.main.GetComponent<AudioListener>().enabled);
+		Assert.Equal("150", Label("Coins"));
 	}
 
 	[Fact]
@@ -194,7 +203,9 @@ public class MatchTests : World
 	public void LeavingAndClearingFromTheGame()
 	{
 		StartMatch();
-		Run("debug addmoney 80", "click Pause", "click Clear Data");
+		Run("debug addmoney 80");
+		Assert.Equal("80", Label("Coins"));
+		Run("click Pause", "click Clear Data");
 		Assert.Equal(0, SavedFile().MONEY);
 
 		var before = Find<MainController>();

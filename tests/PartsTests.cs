@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using SDKConfiguration;
@@ -188,7 +189,7 @@ public class PartsTests : World
 	/// <summary>
 	/// When the trigger was first and last seen open, in seconds from now.
 	/// </summary>
-	private static (float, float) Window(Collider trigger, float seconds)
+	private static (double, double) Window(Collider trigger, float seconds)
 	{
 		var open = new List<float>();
 		for (float t = 0.02f; t < seconds; t += 0.02f)
@@ -196,37 +197,25 @@ public class PartsTests : World
 			Engine.Frame();
 			if (trigger.enabled) open.Add(t);
 		}
-		return (open.First(), open.Last());
+		return (Math.Round(open.First(), 1), Math.Round(open.Last(), 1));
 	}
 
-	[Fact]
-	public void PlayerHitWindowNarrowsWithDifficulty()
+	[Theory]
+	[InlineData(GameDifficulty.TRAINING, 0.1, 0.9, 1.8, 2.2)]
+	[InlineData(GameDifficulty.UNBEATABLE, 0.3, 0.7, 1.6, 2.4)]
+	public void HitWindowsNarrowWithDifficulty(GameDifficulty difficulty, double playerStart, double playerEnd, double botStart, double botEnd)
 	{
-		foreach (var (difficulty, start, end) in new[] { (GameDifficulty.TRAINING, 0.1f, 0.9f), (GameDifficulty.UNBEATABLE, 0.3f, 0.7f) })
-		{
-			var tennis = Triggers();
-			var player = Make<PlayerController>(p => p.tennisCtrl = tennis);
-			player.SetDifficulty(difficulty);
-			player.ActivateUpperPunch();
-			var (first, last) = Window(tennis.UpTrigger, 1.2f);
-			Assert.Equal(start, first, 1);
-			Assert.Equal(end, last, 1);
-		}
-	}
+		var tennis = Triggers();
+		var player = Make<PlayerController>(p => p.tennisCtrl = tennis);
+		player.SetDifficulty(difficulty);
+		player.ActivateUpperPunch();
+		Assert.Equal((playerStart, playerEnd), Window(tennis.UpTrigger, 1.2f));
 
-	[Fact]
-	public void BotHitWindowNarrowsWithEasierDifficulty()
-	{
-		foreach (var (difficulty, start, end) in new[] { (GameDifficulty.TRAINING, 1.8f, 2.2f), (GameDifficulty.UNBEATABLE, 1.6f, 2.4f) })
-		{
-			var tennis = Triggers();
-			var bot = Make<BotController>(b => { b.tennisCtrl = tennis; b.botAnimator = b.gameObject.AddComponent<Animator>(); });
-			bot.SetDifficulty(difficulty);
-			bot.ThrowBall();
-			var (first, last) = Window(tennis.UpTrigger, 3f);
-			Assert.Equal(start, first, 1);
-			Assert.Equal(end, last, 1);
-		}
+		tennis = Triggers();
+		var bot = Make<BotController>(b => { b.tennisCtrl = tennis; b.botAnimator = b.gameObject.AddComponent<Animator>(); });
+		bot.SetDifficulty(difficulty);
+		bot.ThrowBall();
+		Assert.Equal((botStart, botEnd), Window(tennis.UpTrigger, 3f));
 	}
 
 	[Fact]

@@ -30,6 +30,7 @@ public abstract class World : IDisposable
 		Console.SetOut(console);
 		var errors = Engine.Exceptions.ToList();
 		Engine.Reset();
+		Directory.Delete(Application.persistentDataPath, true);
 		Assert.Empty(errors);
 	}
 

@@ -70,7 +70,7 @@ namespace UnityEngine
 
 		public static void Run(float seconds)
 		{
-			for (float t = 0f; t < seconds - 0.001f; t += Time.fixedDeltaTime) Frame();
+			for (int frames = (int)Math.Round(seconds / Time.fixedDeltaTime); frames > 0; frames--) Frame();
 		}
 
 		/// <summary>

@@ -48,7 +48,7 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			return other is Object o ? this == o : other == null && !Alive(this);
+			return ReferenceEquals(this, other);
 		}
 
 		public override int GetHashCode()
