@@ -4,7 +4,6 @@ using UnityEngine;
 /// The save asset that SaveManager writes to data.json and fills back in place. Rows keep the
 /// sheets' order.
 /// </summary>
-[CreateAssetMenu(fileName = "SaveCell", menuName = "Create save cell", order = 1001)]
 public class SaveCell : ScriptableObject
 {
 	public int MONEY;

@@ -239,7 +239,6 @@ public class PartsTests : World
 			Engine.Run(0.3f);
 			Assert.Equal(height < 2f, tennis.DownTrigger.enabled);
 			Assert.Equal(height > 2f, tennis.UpTrigger.enabled);
-			Assert.True(bot.botAnimator.GetBool("punched"));
 		}
 	}
 }

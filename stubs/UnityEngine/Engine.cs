@@ -68,6 +68,9 @@ namespace UnityEngine
 			Input.tapped = true;
 		}
 
+		/// <summary>
+		/// Frames for this many seconds.
+		/// </summary>
 		public static void Run(float seconds)
 		{
 			for (int frames = (int)Math.Round(seconds / Time.fixedDeltaTime); frames > 0; frames--) Frame();
@@ -77,11 +80,11 @@ namespace UnityEngine
 		/// One frame: Start, fixed steps with physics, Update, animation events, coroutines, then
 		/// destroys and a pending scene load. True when a scene was loaded at its end.
 		/// </summary>
-		public static bool Frame(float deltaTime = 0.02f)
+		public static bool Frame()
 		{
 			frameCount++;
-			realtime += deltaTime;
-			float scaled = deltaTime * Time.timeScale;
+			realtime += Time.fixedDeltaTime;
+			float scaled = Time.fixedDeltaTime * Time.timeScale;
 			Behaviours(b => !b.started, b => { b.started = true; Call(b, "Start"); });
 			fixedAccumulator += scaled;
 			while (fixedAccumulator >= Time.fixedDeltaTime - 1e-6)
@@ -231,7 +234,7 @@ namespace UnityEngine
 			{
 				if (nowActive) Wake(b);
 				EnabledChanged(b);
-				if (!nowActive) coroutines.RemoveAll(c => c.owner == b);
+				if (!nowActive) coroutines.RemoveAll(c => ReferenceEquals(c.owner, b));
 			}
 			foreach (var child in go.transform.children.ToList())
 			{
@@ -334,7 +337,7 @@ namespace UnityEngine
 					Call(b, "OnDisable");
 				}
 				if (b.awoken) Call(b, "OnDestroy");
-				coroutines.RemoveAll(c => c.owner == b);
+				coroutines.RemoveAll(c => ReferenceEquals(c.owner, b));
 			}
 			component.destroyed = true;
 		}
