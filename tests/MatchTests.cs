@@ -98,7 +98,9 @@ public class MatchTests : World
 		var main = Serve();
 		var bounces = new List<int>();
 		Find<BallController>().floorCollisionAction += bounces.Add;
-		Run("wait 2.5");
+		float z = main.playerController.playerTransform.position.z;
+		Run("wait 1", "press Right", "wait 0.5", "release Right", "wait 0.9");
+		Assert.InRange(main.playerController.playerTransform.position.z - z, 0.9f, 1.1f);
 		Assert.Equal(RoundState.GAME_PLAYER, main.playState);
 		Run("wait 2.5");
 		Assert.Equal(new[] { 1, 1, 2 }, bounces);

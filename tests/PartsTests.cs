@@ -85,7 +85,7 @@ public class PartsTests : World
 		var names = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.name).ToList();
 		Assert.Single(names, "Manager(Clone)");
 		Assert.Equal(2, names.Count(n => n.StartsWith("Spawn")));
-		Assert.Empty(UnityEngine.Object.FindObjectsOfType<WorldInit>().Where(w => w));
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<WorldInit>());
 
 		var wall = Engine.MakeAsset(() => new GameObject("Wall"));
 		wall.transform.position = new Vector3(3f, 0f, 0f);

@@ -119,7 +119,7 @@ namespace UnityEngine
 				for (var t = objectType; t != null && t != typeof(object); t = t.BaseType)
 				{
 					members.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)))));
+						.Where(f => !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)))));
 				}
 				return members;
 			}
