@@ -115,13 +115,7 @@ namespace UnityEngine
 		{
 			protected override List<MemberInfo> GetSerializableMembers(Type objectType)
 			{
-				var members = new List<MemberInfo>();
-				for (var t = objectType; t != null && t != typeof(object); t = t.BaseType)
-				{
-					members.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)))));
-				}
-				return members;
+				return Engine.Fields(objectType).Where(Engine.IsSerialized).ToList<MemberInfo>();
 			}
 
 			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

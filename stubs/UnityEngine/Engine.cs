@@ -387,16 +387,30 @@ namespace UnityEngine
 			return type.Assembly == typeof(Engine).Assembly;
 		}
 
-		private static IEnumerable<FieldInfo> SerializedFields(Type type)
+		internal static IEnumerable<FieldInfo> Fields(Type type)
 		{
 			for (var t = type; t != null && t != typeof(object); t = t.BaseType)
 			{
-				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly) continue;
-					if (IsEngineType(t) || ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType))) yield return f;
-				}
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return f;
 			}
+		}
+
+		/// <summary>
+		/// A field that the engine's serializer keeps: public or [SerializeField], not [NonSerialized].
+		/// </summary>
+		internal static bool IsSerialized(FieldInfo f)
+		{
+			return !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+		}
+
+		/// <summary>
+		/// What Instantiate copies: a script's serialized fields, and the engine's own state.
+		/// </summary>
+		private static IEnumerable<FieldInfo> SerializedFields(Type type)
+		{
+			return Fields(type).Where(f => !f.IsInitOnly && (IsEngineType(f.DeclaringType)
+				? !f.IsDefined(typeof(NonSerializedAttribute))
+				: IsSerialized(f) && Serializable(f.FieldType)));
 		}
 
 		/// <summary>
