@@ -119,7 +119,7 @@ namespace UnityEngine
 			{
 				Bounds(mine, out var c, out var h);
 				Bounds(other, out var oc, out var oh);
-				var before = previous + ((BoxCollider)mine).center;
+				var before = c + previous - body.transform.position;
 				int axis = Enumerable.Range(0, 3)
 					.OrderBy(a => h[a] + oh[a] - Math.Abs(before[a] - oc[a]) > 0f ? 1 : 0)
 					.ThenBy(a => h[a] + oh[a] - Math.Abs(c[a] - oc[a]))
