@@ -66,12 +66,16 @@ public class BallsShop : Shop
 				ballsDictionary.Add(skinName, skin);
 
 				// Save rows are matched by position, not name, so the sheet order must match the
-				// save order. The save array needs at least as many rows as the sheet. State 0
-				// means not owned, 1 owned, 2 equipped. A price of 0 counts as owned.
+				// save order. A sheet row past the end of the save gets a new row of state 0. State
+				// 0 means not owned, 1 owned, 2 equipped. A price of 0 counts as owned.
+				if (index >= SaveManager.Instance.saveCell.balls.Length)
+				{
+					Array.Resize(ref SaveManager.Instance.saveCell.balls, index + 1);
+					SaveManager.Instance.saveCell.balls[index] = new BallData { name = skin.name, price = skin.price };
+				}
 				skin.isBought = skin.price == 0 || !((SaveManager.Instance.saveCell.balls[index].state < 1));
 
-				// If no row has state 2, currentSkinName stays empty, and the first equip tap
-				// throws on the empty key in BuySkin.
+				// If no row has state 2, currentSkinName stays empty until the first equip tap.
 				if (SaveManager.Instance.saveCell.balls[index].state == 2)
 				{
 					currentSkinName = skin.name;
@@ -175,7 +179,10 @@ public class BallsShop : Shop
 			{
 				// Unmark the panel of the skin equipped before this tap, before the save rows are
 				// rewritten.
-				shopItemsDictionary[ballsDictionary[currentSkinName].name].SetChanged(false);
+				if (ballsDictionary.ContainsKey(currentSkinName))
+				{
+					shopItemsDictionary[ballsDictionary[currentSkinName].name].SetChanged(false);
+				}
 				
 				SetNewSkin(skinName);
 				itemPanel.SetChanged(true);
@@ -186,7 +193,10 @@ public class BallsShop : Shop
 				// isBought treats as owned on the next load.
 				ballsDictionary[skinName].isBought = true;
 
-				shopItemsDictionary[ballsDictionary[currentSkinName].name].SetChanged(false);
+				if (ballsDictionary.ContainsKey(currentSkinName))
+				{
+					shopItemsDictionary[ballsDictionary[currentSkinName].name].SetChanged(false);
+				}
 				
 				SetNewSkin(skinName);
 				itemPanel.SetChanged(true);

@@ -118,6 +118,7 @@ public class MainController : MonoBehaviour
                                     playerSkin = !isMale ? female : male;
                                     break;
                                 }
+                                if (data == null) continue;
                                 if (data.gender == 0) male++;
                                 else female++;
                             }

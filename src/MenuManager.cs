@@ -128,9 +128,10 @@ public class MenuManager : MonoBehaviour
         }
 
         // GoToMenuFromGame sets this flag to 1, so returning from a game to this scene opens the
-        // shop.
+        // shop once.
         if (PlayerPrefs.HasKey("openShop") && PlayerPrefs.GetInt("openShop") == 1)
 		{
+			PlayerPrefs.SetInt("openShop", 0);
 			OpenShop();
 		}
 		else
@@ -347,7 +348,10 @@ public class MenuManager : MonoBehaviour
 		if (isPause)
 		{
 			SetMenuState(MenuState.Pause);
-            AdsManager.Instance.Show("pause");
+            if (AdsManager.Instance)
+            {
+                AdsManager.Instance.Show("pause");
+            }
         }
 		else
 		{

@@ -322,7 +322,7 @@ public class PlayerController : MonoBehaviour
         SetAnimatorBool("punched", isPunched);
         SetAnimatorTrigger(punchKind);
         StartCoroutine(SetTriggerForRacket(isUpPunch, time));
-        StartCoroutine(LockedCoroutine(downPunchTime));
+        StartCoroutine(LockedCoroutine(time));
     }
 
     private IEnumerator LockedCoroutine(float timeout)

@@ -63,12 +63,16 @@ public class RacketsShop : Shop
 				racketsDictionary.Add(skinName, skin);
 
 				// Save rows are matched by sheet position. State 0 is not owned, 1 owned, 2
-				// equipped. A price of 0 counts as owned. The rackets save array must be at least
-				// as long as the sheet.
+				// equipped. A price of 0 counts as owned. A sheet row past the end of the save gets
+				// a new row of state 0.
+				if (index >= SaveManager.Instance.saveCell.rackets.Length)
+				{
+					Array.Resize(ref SaveManager.Instance.saveCell.rackets, index + 1);
+					SaveManager.Instance.saveCell.rackets[index] = new RacketData { name = skin.name, price = skin.price };
+				}
 				skin.isBought = skin.price == 0 || !((SaveManager.Instance.saveCell.rackets[index].state < 1));
 
-				// With no state 2 row, currentSkinName stays empty, and the first equip tap throws
-				// in BuySkin.
+				// With no state 2 row, currentSkinName stays empty until the first equip tap.
 				if (SaveManager.Instance.saveCell.rackets[index].state == 2)
 				{
 					currentSkinName = skin.name;
@@ -169,7 +173,10 @@ public class RacketsShop : Shop
 			if (racketsDictionary[skinName].isBought)
 			{
 				// Unmark the previously equipped panel before switching.
-				shopItemsDictionary[racketsDictionary[currentSkinName].name].SetChanged(false);
+				if (racketsDictionary.ContainsKey(currentSkinName))
+				{
+					shopItemsDictionary[racketsDictionary[currentSkinName].name].SetChanged(false);
+				}
 				
 				SetNewSkin(skinName);
 				itemPanel.SetChanged(true);
@@ -178,7 +185,10 @@ public class RacketsShop : Shop
 			{
 				racketsDictionary[skinName].isBought = true;
 
-				shopItemsDictionary[racketsDictionary[currentSkinName].name].SetChanged(false);
+				if (racketsDictionary.ContainsKey(currentSkinName))
+				{
+					shopItemsDictionary[racketsDictionary[currentSkinName].name].SetChanged(false);
+				}
 				
 				SetNewSkin(skinName);
 				itemPanel.SetChanged(true);

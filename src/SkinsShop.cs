@@ -48,7 +48,12 @@ public class SkinsShop : Shop {
 				string name = data.name;
 				skinsDictionary.Add(name,data);
 				// Save cells are read by sheet row index, so save order must match sheet order. A
-				// price of 0 always counts as owned; state 1 is owned, 2 is selected.
+				// sheet row past the end of the save gets a new, not owned cell. A price of 0 always
+				// counts as owned; state 1 is owned, 2 is selected.
+				if(i >= SaveManager.Instance.saveCell.skins.Length) {
+					System.Array.Resize(ref SaveManager.Instance.saveCell.skins,i + 1);
+					SaveManager.Instance.saveCell.skins[i] = new SkinData { name = data.name,price = data.price,gender = data.gender };
+				}
 				data.isBought = (data.price == 0 || SaveManager.Instance.saveCell.skins[i].state >= 1);
 				if(SaveManager.Instance.saveCell.skins[i].state == 2) {
 					changedState = true;
@@ -133,9 +138,10 @@ public class SkinsShop : Shop {
 			int gender = skinsDictionary[name].gender;
 			if(skinsDictionary[name].isBought) { // если купили
 				string oldSkinName = (gender == 0) ? manSkinName : womanSkinName;
-				// The current skin of this gender must be a key in both dictionaries; an empty
-				// name makes the lookup throw.
-				shopItemsDictionary[skinsDictionary[oldSkinName].name].SetChanged(false);
+				// A gender with no selected skin yet has an empty name and no panel to unmark.
+				if(skinsDictionary.ContainsKey(oldSkinName)) {
+					shopItemsDictionary[skinsDictionary[oldSkinName].name].SetChanged(false);
+				}
 				SetNewSkin(name);
 				itemPanel.SetChanged(true);
 			}else {
@@ -143,7 +149,9 @@ public class SkinsShop : Shop {
 				if(MoneyController.Instance.BuyItem(price)) {
 					string oldSkinName = (skinsDictionary[name].gender == 0) ? manSkinName : womanSkinName;
 					skinsDictionary[name].isBought = true;
-					shopItemsDictionary[skinsDictionary[oldSkinName].name].SetChanged(false);
+					if(skinsDictionary.ContainsKey(oldSkinName)) {
+						shopItemsDictionary[skinsDictionary[oldSkinName].name].SetChanged(false);
+					}
 					SetNewSkin(name);
 					itemPanel.SetChanged(true);
 					if(FirebaseManager.Instance != null) {

@@ -46,8 +46,9 @@ public class test : MonoBehaviour
 	{
 		charText.text += ok ? "Загружены данные по Crosspromo и Youtube\n" : "Не загружены данные по Crosspromo и Youtube\n";
 		adsLoaded = true;
-		// The panel is hidden on the ads callback whether or not the balance has loaded.
-		loadingPanel.SetActive(false);
+		// The panel closes here only if the balance has already loaded.
+		if (balanceLoaded)
+			loadingPanel.SetActive(false);
 	}
 
 	void OnLoad(string id, bool succsess)

@@ -199,6 +199,10 @@ public class MatchTests : World
 		Assert.Contains("Analytics: Tap More Games PW", Log);
 		Assert.NotEqual(before, Find<MainController>());
 		Assert.Equal(MenuState.Game, State);
+
+		UnityEngine.Object.Destroy(AdsManager.Instance.gameObject);
+		Run("wait 0.1", "click Pause");
+		Assert.Equal(MenuState.Pause, State);
 	}
 
 	[Fact]
@@ -219,6 +223,8 @@ public class MatchTests : World
 		Run("click Pause", "click Menu", "wait 2.1");
 		Assert.Equal("menu", SceneManager.GetActiveScene().name);
 		Assert.Equal(MenuState.Shop, State);
+		Run("click Play", "click Male", "click Match", "click Training");
+		Assert.Equal(MenuState.Game, State);
 
 		Run("debug clearprefs", "wait 0.1");
 		Assert.Equal(MenuState.FirstScreen, State);

@@ -181,6 +181,21 @@ public class MenuTests : World
 	}
 
 	[Fact]
+	public void ShopsTakeASaveWithNoSelectedRowOrFewerRowsThanTheSheets()
+	{
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "data.json"), @"{""MONEY"":1000,
+			""skins"":[{""name"":""Tom"",""state"":1},{""name"":""Max""},{""name"":""Leo""},{""name"":""Ann"",""gender"":1,""state"":2},{""name"":""Kate"",""gender"":1}],
+			""rackets"":[{""name"":""Wood"",""state"":1},{""name"":""Carbon""}],
+			""balls"":[{""name"":""Classic"",""state"":1},{""name"":""Fire""},{""name"":""Ice""}]}");
+		Commands.Start();
+		Run("click Play", "click Max", "click Rackets", "click Titan", "click Balls", "click Classic");
+		Assert.Equal(100, MoneyController.Instance.Money);
+		Assert.Equal(new[] { 1, 2, 0, 2, 0, 0 }, States(SavedFile().skins));
+		Assert.Equal(new[] { 1, 0, 2 }, States(SavedFile().rackets));
+		Assert.Equal(new[] { 2, 0, 0 }, States(SavedFile().balls));
+	}
+
+	[Fact]
 	public void SettingsStoreTheSlidersAndToggleSound()
 	{
 		Commands.Start();

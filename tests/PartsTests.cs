@@ -219,6 +219,28 @@ public class PartsTests : World
 	}
 
 	[Fact]
+	public void APunchLocksInputForItsOwnClip()
+	{
+		var tennis = Triggers();
+		var player = Make<PlayerController>(p =>
+		{
+			p.tennisCtrl = tennis;
+			p.UpPunchAnimation = new AnimationClip { length = 2f };
+			p.DownPunchAnimation = new AnimationClip { length = 1f };
+		});
+		player.SetDifficulty(GameDifficulty.TRAINING);
+		player.ActivateUpperPunch();
+		Engine.Run(1f);
+		player.ActivateDownPunch();
+		Engine.Run(0.3f);
+		Assert.False(tennis.DownTrigger.enabled);
+		Engine.Run(0.2f);
+		player.ActivateDownPunch();
+		Engine.Run(0.3f);
+		Assert.True(tennis.DownTrigger.enabled);
+	}
+
+	[Fact]
 	public void BotSwingsLowForALowBallAndHighForAHighOne()
 	{
 		foreach (var height in new[] { 1f, 3f })

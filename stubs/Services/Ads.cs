@@ -7,6 +7,7 @@ public class AdsManager : MonoBehaviour
 	public static AdsManager Instance { get; private set; }
 
 	private void Awake() { Instance = this; }
+	private void OnDestroy() { if (Instance == this) Instance = null; }
 
 	public void Show(string placement) { Debug.Log("Ads: show " + placement); }
 	public void PauseIntervalAd() { Debug.Log("Ads: pause interval ad"); }
