@@ -1,33 +1,32 @@
 using System.Collections;
 using UnityEngine;
 
-using U = UnityEngine;
-using UI = UnityEngine.UI;
+using UnityEngine.UI;
 
 public class GameInterface : MonoBehaviour
 {
     #region Variables
-    public U::UI.Text MoneyText;
-    public U::UI.Text PlayerPointsText;
-    public U::UI.Text EnemyPointsText;
-    public U::UI.Text EventText;
+    public Text MoneyText;
+    public Text PlayerPointsText;
+    public Text EnemyPointsText;
+    public Text EventText;
     
-    [U::Header("Panels:")]
+    [Header("Panels:")]
     public GameObject PlayerPointsPanel;
     public GameObject EnemyPointsPanel;
     public GameObject MoneyPanel;
 
-    [U::Header("Input buttons:")]
-    public U::UI.Button LeftButton;
-    public U::UI.Button RightButton;
-    public U::UI.Button UpPunchButton;
-    public U::UI.Button DownPunchButton;
+    [Header("Input buttons:")]
+    public Button LeftButton;
+    public Button RightButton;
+    public Button UpPunchButton;
+    public Button DownPunchButton;
     
-    [U::Header("Sensivity:")]
-    public U::UI.Slider SensitivitySlider;
-    public U::UI.Button SensitivityButton;
+    [Header("Sensivity:")]
+    public Slider SensitivitySlider;
+    public Button SensitivityButton;
 
-    [U::HideInInspector]
+    [HideInInspector]
     private Coroutine eventTextCoroutine;
     #endregion
     
@@ -36,8 +35,8 @@ public class GameInterface : MonoBehaviour
     #endregion
 
     #region Game panel
-    [U::Header("Game panel:")]
-    public U::GameObject GamePanel;
+    [Header("Game panel:")]
+    public GameObject GamePanel;
     public WinLosePanel LosePanel;
     #endregion
 
@@ -52,8 +51,8 @@ public class GameInterface : MonoBehaviour
     private void Start()
     {        
         // Subscribes only when both exist, because SetMoney writes MoneyText without checking it;
-        // !! uses Unity's object test, so destroyed objects count as missing.
-        if (!!MoneyController.Instance && !!MoneyText)
+        // Unity's object test counts destroyed objects as missing.
+        if (MoneyController.Instance && MoneyText)
         {
             MoneyController.Instance.addMoneyEvent += SetMoney;
         }
@@ -63,7 +62,7 @@ public class GameInterface : MonoBehaviour
     #region Methods
     private void SetParamsForUI()
     {
-        if (!!EventText)
+        if (EventText)
         {
             EventText.text = string.Empty;
         }
@@ -71,7 +70,7 @@ public class GameInterface : MonoBehaviour
 
     public void SetEventText(string text, float time)
     {
-        if (!!EventText)
+        if (EventText)
         {
             Debug.Log("text = " + text);
             EventText.text = text;
@@ -95,7 +94,7 @@ public class GameInterface : MonoBehaviour
 
     public void SetGamePanel(bool isActive)
     {
-        if(!!GamePanel)
+        if(GamePanel)
         {
             GamePanel.SetActive(isActive);
         }
@@ -116,11 +115,11 @@ public class GameInterface : MonoBehaviour
     }
     public void SetMoveButtons(bool isActive)
     {
-        if (!!LeftButton)
+        if (LeftButton)
         {
             LeftButton.gameObject.SetActive(isActive);
         }
-        if (!!RightButton)
+        if (RightButton)
         {
             RightButton.gameObject.SetActive(isActive);
         }
@@ -128,11 +127,11 @@ public class GameInterface : MonoBehaviour
 
     public void SetPunchButtons(bool isActive)
     {
-        if (!!UpPunchButton)
+        if (UpPunchButton)
         {
             UpPunchButton.gameObject.SetActive(isActive);
         }
-        if (!!DownPunchButton)
+        if (DownPunchButton)
         {
             DownPunchButton.gameObject.SetActive(isActive);
         }
@@ -140,11 +139,11 @@ public class GameInterface : MonoBehaviour
 
     public void SetPoints(int playerPoints, int enemyPoints)
     {
-        if (!!PlayerPointsText)
+        if (PlayerPointsText)
         {
             PlayerPointsText.text = playerPoints.ToString();
         }
-        if (!!EnemyPointsText)
+        if (EnemyPointsText)
         {
             EnemyPointsText.text = enemyPoints.ToString();
         }
@@ -155,15 +154,15 @@ public class GameInterface : MonoBehaviour
     /// </summary>
     public void SetTutorial(bool isTutorial)
     {
-        if(!!PlayerPointsPanel)
+        if(PlayerPointsPanel)
         {
             PlayerPointsPanel.SetActive(!isTutorial);
         }
-        if (!!EnemyPointsPanel)
+        if (EnemyPointsPanel)
         {
             EnemyPointsPanel.SetActive(!isTutorial);
         }
-        if (!!MoneyPanel)
+        if (MoneyPanel)
         {
             MoneyPanel.SetActive(!isTutorial);
         }
