@@ -40,10 +40,9 @@ public class BallsShop : Shop
 				// preview camera frames only its own model. Index 3 sits at (130, 0, 400).
 				GameObject model = Instantiate(skin.prefab, new Vector3(100f + (index * 10f), 0f, 400f),
 					Quaternion.identity);
-				BallPrefab temp = new BallPrefab(skin.name, model);
 				// Add throws on a duplicate key, so two models whose names normalise alike stop
 				// Init.
-				modelsDictionary.Add(key, temp);
+				modelsDictionary.Add(key, new BallPrefab(skin.name, model));
                 
 				index++;
 			}
@@ -60,7 +59,6 @@ public class BallsShop : Shop
 			{
 				bool change = false;
 				string skinName = skin.name;
-				string skinKey = shopType + "_" + skinName;
 				
 				// Sheet names must be unique, since Add throws on a duplicate.
 				ballsDictionary.Add(skinName, skin);
@@ -73,7 +71,7 @@ public class BallsShop : Shop
 					Array.Resize(ref SaveManager.Instance.saveCell.balls, index + 1);
 					SaveManager.Instance.saveCell.balls[index] = new BallData { name = skin.name, price = skin.price };
 				}
-				skin.isBought = skin.price == 0 || !((SaveManager.Instance.saveCell.balls[index].state < 1));
+				skin.isBought = skin.price == 0 || SaveManager.Instance.saveCell.balls[index].state >= 1;
 
 				// If no row has state 2, currentSkinName stays empty until the first equip tap.
 				if (SaveManager.Instance.saveCell.balls[index].state == 2)
@@ -122,8 +120,7 @@ public class BallsShop : Shop
 								{
 									// Each item gets its own texture sized like ExampleTexture, so
 									// previews never share one target.
-									RenderTexture temp = new RenderTexture(ExampleTexture.width,ExampleTexture.height,ExampleTexture.depth,ExampleTexture.format);
-									camera.targetTexture = temp;
+									camera.targetTexture = new RenderTexture(ExampleTexture.width,ExampleTexture.height,ExampleTexture.depth,ExampleTexture.format);
 									itemPanel.itemImage.texture = camera.targetTexture;
 									if (!camera.gameObject.activeSelf)
 									{

@@ -39,8 +39,7 @@ public class RacketsShop : Shop
 				// 400.
 				GameObject model = Instantiate(skin.prefab, new Vector3(100f + (index * 10f), 0f, 200f),
 					Quaternion.identity);
-				RacketPrefab temp = new RacketPrefab(skin.name, model);
-				modelsDictionary.Add(key, temp);
+				modelsDictionary.Add(key, new RacketPrefab(skin.name, model));
 
 				index++;
 			}
@@ -57,7 +56,6 @@ public class RacketsShop : Shop
 			{
 				bool change = false;
 				string skinName = skin.name;
-				string skinKey = shopType + "_" + skinName;
 				
 				// Duplicate sheet names throw here.
 				racketsDictionary.Add(skinName, skin);
@@ -70,7 +68,7 @@ public class RacketsShop : Shop
 					Array.Resize(ref SaveManager.Instance.saveCell.rackets, index + 1);
 					SaveManager.Instance.saveCell.rackets[index] = new RacketData { name = skin.name, price = skin.price };
 				}
-				skin.isBought = skin.price == 0 || !((SaveManager.Instance.saveCell.rackets[index].state < 1));
+				skin.isBought = skin.price == 0 || SaveManager.Instance.saveCell.rackets[index].state >= 1;
 
 				// With no state 2 row, currentSkinName stays empty until the first equip tap.
 				if (SaveManager.Instance.saveCell.rackets[index].state == 2)
@@ -117,8 +115,7 @@ public class RacketsShop : Shop
 								Camera camera = modelsDictionary[key].prefab.GetComponentInChildren<Camera>(true);
 								if (camera)
 								{
-									RenderTexture temp = new RenderTexture(ExampleTexture.width,ExampleTexture.height,ExampleTexture.depth,ExampleTexture.format);
-									camera.targetTexture = temp;
+									camera.targetTexture = new RenderTexture(ExampleTexture.width,ExampleTexture.height,ExampleTexture.depth,ExampleTexture.format);
 									itemPanel.itemImage.texture = camera.targetTexture;
 									if (!camera.gameObject.activeSelf)
 									{

@@ -32,9 +32,8 @@ public class SkinsShop : Shop {
 				string name = skin.name.Replace(" ","_").Replace("-","_").Trim().ToUpper();
 				// Preview models sit 10 units apart from x=100, e.g. the third is at x=120, so
 				// they stay out of each other's shots.
-				GameObject model = (GameObject)Instantiate(skin.prefab,new Vector3(100 + i * 10,0.0f,0.0f),Quaternion.identity);
-				SkinsPrefabs model2 = new SkinsPrefabs(skin.name,model);
-				modelsDictionary.Add(name,model2);
+				GameObject model = Instantiate(skin.prefab,new Vector3(100 + i * 10,0.0f,0.0f),Quaternion.identity);
+				modelsDictionary.Add(name,new SkinsPrefabs(skin.name,model));
 				i++;
 			}
 		}
@@ -91,8 +90,7 @@ public class SkinsShop : Shop {
 								if(cam) {
 									// Each panel gets its own texture copying the example's size,
 									// depth and format, so previews never share one image.
-									RenderTexture renTex = new RenderTexture(ExampleTexture.width,ExampleTexture.height,ExampleTexture.depth,ExampleTexture.format);
-									cam.targetTexture = renTex;
+									cam.targetTexture = new RenderTexture(ExampleTexture.width,ExampleTexture.height,ExampleTexture.depth,ExampleTexture.format);
 									panel.itemImage.texture = cam.targetTexture;
 									if(!cam.gameObject.activeSelf) {
 										cam.gameObject.SetActive(true);
