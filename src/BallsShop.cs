@@ -74,7 +74,7 @@ public class BallsShop : Shop
 				skin.isBought = skin.price == 0 || SaveManager.Instance.saveCell.balls[index].state >= 1;
 
 				// If no row has state 2, currentSkinName stays empty until the first equip tap.
-				if (SaveManager.Instance.saveCell.balls[index].state == 2)
+				if (SaveManager.Instance.saveCell.balls[index].state == RacketData.State.Used)
 				{
 					currentSkinName = skin.name;
 					change = true;
@@ -228,7 +228,7 @@ public class BallsShop : Shop
 					}
 					else if (item.Equals(newSkinName))
 					{
-						SaveManager.Instance.saveCell.balls[index].state = 2;
+						SaveManager.Instance.saveCell.balls[index].state = RacketData.State.Used;
 					}
                     
 					index++;

@@ -58,7 +58,7 @@ public class MainController : MonoBehaviour
                 for (int i = 0; i < len; i++)
                 {
                     var data = SaveManager.Instance.saveCell.balls[i];
-                    if (data!= null && data.state == 2) // IS_SELECTED
+                    if (data!= null && data.state == RacketData.State.Used)
                     {
                         ballSkin = i;
                         break;
@@ -113,7 +113,7 @@ public class MainController : MonoBehaviour
                             for (int k = 0; k < LEN; k++)
                             {
                                 var data = SaveManager.Instance.saveCell.skins[k];
-                                if (data != null && data.gender == i && data.state == 2)
+                                if (data != null && data.gender == i && data.state == RacketData.State.Used)
                                 {
                                     playerSkin = !isMale ? female : male;
                                     break;
@@ -134,7 +134,7 @@ public class MainController : MonoBehaviour
                             for (int k = 0; k < LEN; k++)
                             {
                                 var data = SaveManager.Instance.saveCell.rackets[k];
-                                if (data != null && data.state == 2)
+                                if (data != null && data.state == RacketData.State.Used)
                                 {
                                     racketSkin = k;
                                     break;

@@ -71,7 +71,7 @@ public class RacketsShop : Shop
 				skin.isBought = skin.price == 0 || SaveManager.Instance.saveCell.rackets[index].state >= 1;
 
 				// With no state 2 row, currentSkinName stays empty until the first equip tap.
-				if (SaveManager.Instance.saveCell.rackets[index].state == 2)
+				if (SaveManager.Instance.saveCell.rackets[index].state == RacketData.State.Used)
 				{
 					currentSkinName = skin.name;
 					change = true;
@@ -220,7 +220,7 @@ public class RacketsShop : Shop
 					}
 					else if (item.Equals(newSkinName))
 					{
-						SaveManager.Instance.saveCell.rackets[index].state = 2;
+						SaveManager.Instance.saveCell.rackets[index].state = RacketData.State.Used;
 					}
                     
 					index++;

@@ -54,7 +54,7 @@ public class SkinsShop : Shop {
 					SaveManager.Instance.saveCell.skins[i] = new SkinData { name = data.name,price = data.price,gender = data.gender };
 				}
 				data.isBought = (data.price == 0 || SaveManager.Instance.saveCell.skins[i].state >= 1);
-				if(SaveManager.Instance.saveCell.skins[i].state == 2) {
+				if(SaveManager.Instance.saveCell.skins[i].state == RacketData.State.Used) {
 					changedState = true;
 					if(SaveManager.Instance.saveCell.skins[i].gender == 0) {
 						manSkinName = data.name;
@@ -183,7 +183,7 @@ public class SkinsShop : Shop {
 					if(key.Equals(oldSkinName)) {
 						SaveManager.Instance.saveCell.skins[id].state = 1; // установили мяч как купленный
 					}else if(key.Equals(newSkinName)) {
-						SaveManager.Instance.saveCell.skins[id].state = 2; // установили мяч как выбранный
+						SaveManager.Instance.saveCell.skins[id].state = RacketData.State.Used; // установили мяч как выбранный
 					}
 				}
 				id++;
