@@ -44,15 +44,15 @@ public class MainController : MonoBehaviour
         playState = state;
     }
 
-    public void Init(bool isMale, GameDifficulty difficulty, bool __tutorial)
+    public void Init(bool isMale, GameDifficulty difficulty, bool tutorial)
     {
         // Проверка сохранения
-        isTutorial = __tutorial;
+        isTutorial = tutorial;
         // Skin lookups only run when a save cell exists; otherwise skin indices stay 0.
-        var _isSave = SaveManager.Instance && SaveManager.Instance.saveCell;
+        var hasSave = SaveManager.Instance && SaveManager.Instance.saveCell;
         if (BallPrefab)
         {
-            if (_isSave)
+            if (hasSave)
             {
                 var len = SaveManager.Instance.saveCell.balls.Length;
                 for (int i = 0; i < len; i++)
@@ -103,7 +103,7 @@ public class MainController : MonoBehaviour
                     playerTennisComponent.setBallAction += SetBall;
                     if (playerTennisComponent.playerCustomize)
                     {
-                        if (_isSave)
+                        if (hasSave)
                         {
                             var LEN = SaveManager.Instance.saveCell.skins.Length;
                             var male = 0;
@@ -128,7 +128,7 @@ public class MainController : MonoBehaviour
                     if (playerTennisComponent.racketCustomize)
                     {
                         int racketSkin = 0;
-                        if (_isSave)
+                        if (hasSave)
                         {
                             var LEN = SaveManager.Instance.saveCell.rackets.Length;
                             for (int k = 0; k < LEN; k++)

@@ -485,10 +485,10 @@ public class MenuManager : MonoBehaviour
 	/// panels end up active. If no panel has the state, currentPanel still holds the earlier panel,
 	/// so its objects come back on and its time scale applies.
 	/// </summary>
-	public void SetMenuState (MenuState _state)
+	public void SetMenuState (MenuState newState)
 	{
 		prevState = state;
-		state = _state;
+		state = newState;
 
 		int k = panels.Count;
 

@@ -58,11 +58,11 @@ public class UpgradableAbility : MonoBehaviour
 	{
 		// At or past the last level, there is no next price to read. Hiding the text avoids
 		// indexing past levelsPrices.
-		bool nextLvl = index >= bar.total;
-		bar.Fill = nextLvl == false ? index : bar.total;
-		buyButton.SetActive(!nextLvl);
+		bool isMaxLevel = index >= bar.total;
+		bar.Fill = !isMaxLevel ? index : bar.total;
+		buyButton.SetActive(!isMaxLevel);
 
-		if (nextLvl)
+		if (isMaxLevel)
 		{
 			priceText.gameObject.SetActive(false);
 		}

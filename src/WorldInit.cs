@@ -43,10 +43,10 @@ public class WorldInit : MonoBehaviour
         if (randomSpawn != null && randomSpawn.Length > 0)
         {
             // Spawns one random entry per Awake.
-            var rendomItem = randomSpawn.RandomItem();
-            if (rendomItem != null)
+            var randomItem = randomSpawn.RandomItem();
+            if (randomItem != null)
             {
-                Instantiate(rendomItem);
+                Instantiate(randomItem);
             }
         }
 

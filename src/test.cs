@@ -51,7 +51,7 @@ public class test : MonoBehaviour
 			loadingPanel.SetActive(false);
 	}
 
-	void OnLoad(string id, bool succsess)
+	void OnLoad(string id, bool success)
 	{
 		// Only the sheet with this object's bookId is handled; others are ignored.
 		if (id == bookId)
@@ -62,7 +62,7 @@ public class test : MonoBehaviour
 			{
 				// According to these messages, data can still arrive when the cloud is
 				// unavailable, read from a file instead.
-				charText.text += succsess ? "Облако доступно\nЗагружены данные из <b>облака</b>\n" : "<color=red>Облако недоступно</color>\nЗагружены данные из <b>файла</b>\n";
+				charText.text += success ? "Облако доступно\nЗагружены данные из <b>облака</b>\n" : "<color=red>Облако недоступно</color>\nЗагружены данные из <b>файла</b>\n";
 
 				for (int i = 0; i < data.Length; i++)
 				{
@@ -71,7 +71,7 @@ public class test : MonoBehaviour
 			}
 			else
 			{
-				charText.text += succsess ? "Облако доступно\nДанных нет\n" : "<color=red>Облако недоступно</color>\nДанных в файле нет\n";
+				charText.text += success ? "Облако доступно\nДанных нет\n" : "<color=red>Облако недоступно</color>\nДанных в файле нет\n";
 			}
 
 			balanceLoaded = true;
