@@ -127,7 +127,6 @@ public class BallController : MonoBehaviour
 					if ( body )
                     {
                         var forw = racket.transform.forward;
-                        var yd = forw.y;
                         // x is dropped. A downward racket keeps its y, while a level or upward one
                         // uses 0.25, for example 0.25 * 15 = 3.75 (±10%). z is made non-negative.
                         forw = new Vector3(0, (forw.y < 0 ? forw.y : 0.25f) * 15 * UnityEngine.Random.Range(0.9f, 1.1f), (forw.z > 0 ? forw.z : -forw.z) * 25 * UnityEngine.Random.Range(0.9f, 1.1f));

@@ -388,8 +388,7 @@ public class MainController : MonoBehaviour
                 {
                     if (PrefsController.Instance) 
                     {
-                        var isTut = PrefsController.Instance.isTutorial;
-                        if (isTut == false)
+                        if (!PrefsController.Instance.isTutorial)
                         {
                             if (dRHlUAXwE3629rfC6018D414NptVFz.Instance) dRHlUAXwE3629rfC6018D414NptVFz.Instance.Show(winPlayer ? "win" : "lose");
                         }
