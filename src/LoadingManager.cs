@@ -5,7 +5,7 @@ public class LoadingManager : MonoBehaviour
 {
     private void Awake()
     {
-        // Opens the match scene once the ad loader reports loaded.
+        // Opens the menu scene (build index 1) once the ad loader reports loaded.
         RandomIDsChunk.AddOnLoadListener(OnAdsLoaded);
     }
 
